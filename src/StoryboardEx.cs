@@ -22,6 +22,7 @@ namespace SynoNex.App.Foundation.Common
         public STATUS Status;
 
         private CompleteCallback _OnComplete;
+        private int _beginCount;
 
         public StoryboardEx()
         {
@@ -47,6 +48,8 @@ namespace SynoNex.App.Foundation.Common
         public void Begin(CompleteCallback OnComplete)
         {
             this._OnComplete = OnComplete;
+            _beginCount++;
+            _storyboard.Completed -= OnStoryboardComplete;
             _storyboard.Completed += OnStoryboardComplete;
             Status = STATUS.PLAYING;
             _storyboard.Begin();
@@ -85,17 +88,22 @@ namespace SynoNex.App.Foundation.Common
         }
 
         /// <summary>
-        /// Unsubscribes before running the callback so each Begin subscribes once. Status is set to
-        /// STOPPED only after the callback returns, so the callback still sees PLAYING.
+        /// Unsubscribes before running the callback; Begin subscribes once again. Status is set to
+        /// STOPPED only after the callback returns, so the callback still sees PLAYING, and only when
+        /// the callback did not call Begin again.
         /// </summary>
         private void OnStoryboardComplete(object sender, EventArgs e)
         {
             _storyboard.Completed -= OnStoryboardComplete;
+            int beginCount = _beginCount;
             if (_OnComplete != null)
             {
                 _OnComplete();
             }
-            Status = STATUS.STOPPED;
+            if (_beginCount == beginCount)
+            {
+                Status = STATUS.STOPPED;
+            }
         }
     }
 }
